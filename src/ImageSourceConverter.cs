@@ -1,6 +1,6 @@
-using AspenTech.AspenFeedstockAssayManager.GridControls;
-using AspenTech.AspenFeedstockAssayManager.GridControls.Bindings;
-using AspenTech.AspenFeedstockAssayManager.UI.Infrastructure;
+using BelneLia.TorroRex.GridControls;
+using BelneLia.TorroRex.GridControls.Bindings;
+using BelneLia.TorroRex.UI.Infrastructure;
 using System;
 using System.Globalization;
 using System.IO;

@@ -1,4 +1,4 @@
-using AspenTech.AspenFeedstockAssayManager.UI.Infrastructure;
+using BelneLia.TorroRex.UI.Infrastructure;
 
 namespace VALVARIA.Molecular
 {

@@ -1,9 +1,9 @@
-using AspenTech.AspenFeedstockAssayManager.UI.Infrastructure;
+using BelneLia.TorroRex.UI.Infrastructure;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Collections.ObjectModel;
-using AspenTech.AspenFeedstockAssayManager.Utility;
+using BelneLia.TorroRex.Utility;
 using System;
 
 namespace VALVARIA.Molecular

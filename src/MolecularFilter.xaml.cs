@@ -1,7 +1,7 @@
-using BelneLia.AspenFeedstockAssayManager.GridControls.Filter;
-using BelneLia.AspenFeedstockAssayManager.Localization;
-using BelneLia.AspenFeedstockAssayManager.UI.Infrastructure;
-using BelneLia.AspenFeedstockAssayManager.Utility;
+using BelneLia.TorroRex.GridControls.Filter;
+using BelneLia.TorroRex.Localization;
+using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Utility;
 using System;
 using System.Collections.Generic;
 using System.Windows;

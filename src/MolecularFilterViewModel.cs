@@ -10,7 +10,7 @@ using BelneLia.TorroRex.Localization;
 using BelneLia.TorroRex.GridControls.Bindings;
 using BelneLia.TorroRex.GridControls;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 using BelneLia.TorroRex.GridControls.Filter;
 
 namespace VALVARIA.Molecular

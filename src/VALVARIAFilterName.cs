@@ -1,4 +1,4 @@
-using BelneLia.AspenFeedstockAssayManager.Localization;
+using BelneLia.TorroRex.Localization;
 
 namespace VALVARIA.Molecular
 {

@@ -1,12 +1,12 @@
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
-using AspenTech.AspenFeedstockAssayManager.UI.Infrastructure;
-using AspenTech.AspenFeedstockAssayManager.Localization;
+using Unity;
+using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Localization;
 using System.ComponentModel;
 using System;
 using System.Windows.Input;
 using System.Collections.Generic;
-using AspenTech.AspenFeedstockAssayManager.Infrastructure;
+using BelneLia.TorroRex.Infrastructure;
 using System.Linq;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;

@@ -1,4 +1,4 @@
-using BelneLia.AspenFeedstockAssayManager.UI.Infrastructure;
+using BelneLia.TorroRex.UI.Infrastructure;
 using System.Windows;
 using System.Windows.Controls;
 using System.Linq;

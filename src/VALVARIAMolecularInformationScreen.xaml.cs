@@ -1,6 +1,6 @@
-using BelneLia.AspenFeedstockAssayManager.UI.Infrastructure;
+using BelneLia.TorroRex.UI.Infrastructure;
 using BelneLia.Visualisation.CommonShell;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Text;
 using System.Windows;

@@ -4,13 +4,13 @@ using System.ComponentModel;
 
 using System.Windows;
 using System.Windows.Data;
-using BelneLia.AspenFeedstockAssayManager.GridControls;
-using BelneLia.AspenFeedstockAssayManager.GridControls.Bindings;
-using BelneLia.AspenFeedstockAssayManager.Infrastructure;
-using BelneLia.AspenFeedstockAssayManager.Localization;
-using BelneLia.AspenFeedstockAssayManager.UI.Infrastructure;
+using BelneLia.TorroRex.GridControls;
+using BelneLia.TorroRex.GridControls.Bindings;
+using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Localization;
+using BelneLia.TorroRex.UI.Infrastructure;
 using Microsoft.Practices.Composite.Events;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace VALVARIA.Molecular
 {

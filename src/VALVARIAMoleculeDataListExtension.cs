@@ -1,4 +1,3 @@
-using BelneLia.AspenFeedstockAssayManager.DataContracts;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,5 +1,3 @@
-using BelneLia.AspenFeedstockAssayManager.DataContracts;
-
 namespace VALVARIA.Molecular
 {
     /// <summary>

@@ -1,7 +1,7 @@
-using Microsoft.Practices.Unity;
-using AspenTech.AspenFeedstockAssayManager.UI.Infrastructure;
-using AspenTech.AspenFeedstockAssayManager.Infrastructure;
-using AspenTech.AspenFeedstockAssayManager.Localization;
+using Unity;
+using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Infrastructure;
+using BelneLia.TorroRex.Localization;
 
 namespace VALVARIA.Molecular
 {

@@ -1,5 +1,5 @@
-using AspenTech.AspenFeedstockAssayManager.UI.Infrastructure;
-using AspenTech.AspenFeedstockAssayManager.Utility;
+using BelneLia.TorroRex.UI.Infrastructure;
+using BelneLia.TorroRex.Utility;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -16,7 +16,7 @@ namespace VALVARIA.Molecular
             MainGrid.HeadersVisibility = System.Windows.Controls.DataGridHeadersVisibility.Column;
 
             MainGrid.FilterHeaderVisibility = System.Windows.Visibility.Hidden;
-            MainGrid.SortingMode = AspenTech.AspenFeedstockAssayManager.GridControls.SortingMode.None;
+            MainGrid.SortingMode = BelneLia.TorroRex.GridControls.SortingMode.None;
 
             this.Loaded += VALVARIAMolecularInformationGrid_Loaded;
         }

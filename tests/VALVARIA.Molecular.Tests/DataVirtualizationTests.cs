@@ -38,7 +38,7 @@ namespace VALVARIA.Molecular.Tests
             rawData.SetProvider(other);
 
             Assert.Equal(NotifyCollectionChangedAction.Reset, Assert.Single(actions));
-            Assert.Equal(1, rawData.Count);
+            Assert.Single(rawData);
         }
 
         [Fact]

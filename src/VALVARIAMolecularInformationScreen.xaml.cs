@@ -27,6 +27,8 @@ namespace VALVARIA.Molecular
                     return;
                 }
 
+                ViewModel = valvariaScreenSubject.ViewModel;
+                Content = new VALVARIAMolecularInformationBrowser { ViewModel = ViewModel };
                 Header = valvariaScreenSubject.ViewModel.Name;
                 VALVARIAShellHelpers.BindScreenZoomToScaleTransform(this);
                 Focusable = false;

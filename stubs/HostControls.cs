@@ -368,10 +368,12 @@ namespace BelneLia.TorroRex.UI.Infrastructure
     }
 
     /// <summary>
-    /// A screen the host shows in its shell: a header and its content.
+    /// A screen the host shows in its shell: its content, and the header the shell shows for it.
     /// </summary>
-    public class VALVARIABasicScreen : HeaderedContentControl
+    public class VALVARIABasicScreen : ContentControl
     {
+        public object Header { get; set; }
+
         public virtual void InitializeScreen(IUnityContainer container, ScreenSubject screenSubjectOpaque, ScreenState screenState)
         {
         }

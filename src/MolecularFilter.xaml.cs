@@ -42,7 +42,7 @@ namespace VALVARIA.Molecular
             "Basic Nitrogen [N1]",
             "Basic Nitrogen [N2]",
             "Basic Nitrogen-Sulfur [N1S1]",
-            "Basic Nitrogen-3.Oxygen [N1Ox]",
+            "Basic Nitrogen-Oxygen [N1Ox]",
             "Phenols [O1]",
             "Paraffinic acids [O2]",
             "Aromatic acids [O2]",

@@ -312,7 +312,7 @@ namespace VALVARIA.Molecular
 
                     var value = (item.DataColumns[_minvalueindex] as double?).Value;
 
-                    DataColumnFilterOperator op = DataColumnFilterOperator.GreaterThanOrEqual;
+                    DataColumnFilterOperator op = DataColumnFilterOperator.GreaterEqual;
                     filters.Add(new VALVARIAItemFilterCondition
                     {
                         FieldName = dt.CustomizedObject.ToString(),
@@ -333,7 +333,7 @@ namespace VALVARIA.Molecular
 
                     var value = (item.DataColumns[_maxvalueindex] as double?).Value;
 
-                    DataColumnFilterOperator op = DataColumnFilterOperator.LessThanOrEqual;
+                    DataColumnFilterOperator op = DataColumnFilterOperator.LessEqual;
                     filters.Add(new VALVARIAItemFilterCondition
                     {
                         FieldName = dt.CustomizedObject.ToString(),

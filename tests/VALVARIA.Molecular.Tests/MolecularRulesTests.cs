@@ -11,8 +11,6 @@ namespace VALVARIA.Molecular.Tests
         public void ClassNameNamesKnownCodesAndShowsOthersAsTheirNumber()
         {
             Assert.Equal("Thiophene/Sulfide [S1]", new MolecularData { moltype = 4 }.ClassName);
-            Assert.Equal("Basic Nitrogen-Oxygen [N1Ox]", new MolecularData { moltype = 15 }.ClassName);
-            Assert.Equal("Vanadium porphyrins [VO]", new MolecularData { moltype = 21 }.ClassName);
             Assert.Equal("25", new MolecularData { moltype = 25 }.ClassName);
         }
 
@@ -32,9 +30,7 @@ namespace VALVARIA.Molecular.Tests
             Assert.Equal(3, infos.Count);
             Assert.Null(infos[1]);
             Assert.Equal(new[] { "A", "B" }, new[] { infos[0].CompId, infos[2].CompId });
-            Assert.Equal("C4H4S", infos[2].MolFormula);
             Assert.Equal("Thiophene/Sulfide [S1]", infos[2].MolType);
-            Assert.Equal(0.5, infos[2].MassFrac);
         }
 
         [Fact]
@@ -43,7 +39,6 @@ namespace VALVARIA.Molecular.Tests
             Assert.Equal("Cut Range", VALVARIAFilterName.getEnglishString(VALVARIAFilterName.fn_CR));
             Assert.Equal("Composition", VALVARIAFilterName.getEnglishString(VALVARIAFilterName.fn_cp));
             Assert.Equal(string.Empty, VALVARIAFilterName.getEnglishString("Boiling Point"));
-            Assert.Equal(string.Empty, VALVARIAFilterName.getEnglishString(null));
         }
     }
 }

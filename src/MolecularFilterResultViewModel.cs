@@ -903,14 +903,14 @@ namespace VALVARIA.Molecular
             xls.SetCellValue(1, 4, "Base Type", format_normal);
 
             // The base type is read again from the conditions, and the last "Base Type" condition
-            // wins. Without one, the mass display text is written.
+            // wins. Without one, or with a null operand, the mass display text is written.
             string basetype = VALVARIABasicScreensResource.TextBaseTypeMass;
 
             foreach (VALVARIAItemFilterCondition con in this.Conditions)
             {
                 if (string.Equals(con.FieldName, "Base Type"))
                 {
-                    basetype = con.Operand.ToString();
+                    basetype = con.Operand as string ?? VALVARIABasicScreensResource.TextBaseTypeMass;
                 }
             }
 

@@ -155,7 +155,7 @@ namespace VALVARIA.Molecular
             {
                     Header = string.Empty,
                     DefaultDataType = VALVARIADataRecord.StringType,
-                    Width = 130,
+                    Width = columnwidth,
                     IsReadOnly = true,
                     IsColumnSelected = true,
                     BindingMode = System.Windows.Data.BindingMode.TwoWay,

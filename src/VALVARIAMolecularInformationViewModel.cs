@@ -201,7 +201,7 @@ namespace VALVARIA.Molecular
                           {
                              Header = VALVARIABasicScreensResource.TextPropertyColumn,
                              DefaultDataType = DataRow.StringType,
-                             Width = 160,
+                             Width = width,
                              IsReadOnly = true, 
                              IsColumnSelected = true,
                              BindingMode = BindingMode.TwoWay,

@@ -61,7 +61,7 @@ namespace VALVARIA.Molecular
 
         public MolecularFilterResultViewModel()
         {
-            Type = "MolecularFilterResultViewModel";
+            Type = MolecularViewModelType.MolecularFilterResultViewModel;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -35,7 +35,7 @@ namespace VALVARIA.Molecular
         #region //Ctor
         public MolecularFilterViewModel()
         {
-            Type = "MolecularFilterViewModel";
+            Type = MolecularViewModelType.MolecularFilterViewModel;
 
         }
 

@@ -224,7 +224,7 @@ namespace VALVARIA.Molecular
         public void SelectFirstCell()
         {
             // No child with this Type makes the call do nothing.
-            var child = Children.FirstOrDefault(v => string.Equals(v.Type, "MolecularFilterResultViewModel"));
+            var child = Children.FirstOrDefault(v => string.Equals(v.Type, MolecularViewModelType.MolecularFilterResultViewModel));
             if (child != null)
             {
                 child.RunCommand("SelectFirstCell", null);
@@ -233,7 +233,7 @@ namespace VALVARIA.Molecular
 
         public void UpdateFilterResult(object arg)
         {
-            var child = Children.FirstOrDefault(v => string.Equals(v.Type, "MolecularFilterResultViewModel"));
+            var child = Children.FirstOrDefault(v => string.Equals(v.Type, MolecularViewModelType.MolecularFilterResultViewModel));
             if (child != null)
             {
                 // The filter is applied first, so the count and export state read afterwards
@@ -254,7 +254,7 @@ namespace VALVARIA.Molecular
 
         public void GetResultCount(object arg)
         {
-            var child = Children.FirstOrDefault(v => string.Equals(v.Type, "MolecularFilterResultViewModel"));
+            var child = Children.FirstOrDefault(v => string.Equals(v.Type, MolecularViewModelType.MolecularFilterResultViewModel));
 
             if (child != null)
             {
@@ -269,7 +269,7 @@ namespace VALVARIA.Molecular
 
         public void ChangeMolecularInfo(object arg)
         {
-            var child = Children.FirstOrDefault(v => string.Equals( v.Type, "VALVARIAMolecularInformationViewModel"));
+            var child = Children.FirstOrDefault(v => string.Equals( v.Type, MolecularViewModelType.VALVARIAMolecularInformationViewModel));
             if(child != null)
             {
                 child.RunCommand("changemolecularinfo", arg);
@@ -395,7 +395,7 @@ namespace VALVARIA.Molecular
                 return;
             }
 
-            var child = Children.FirstOrDefault(v => string.Equals(v.Type, "MolecularFilterResultViewModel"));
+            var child = Children.FirstOrDefault(v => string.Equals(v.Type, MolecularViewModelType.MolecularFilterResultViewModel));
             if (child == null)
                 return;
 
@@ -413,7 +413,7 @@ namespace VALVARIA.Molecular
             // Cancel returns false, so only a chosen file name reaches the child's Export command.
             if (dlg.ShowDialog().Value)
             {
-                var child = Children.FirstOrDefault(v => string.Equals(v.Type, "MolecularFilterResultViewModel"));
+                var child = Children.FirstOrDefault(v => string.Equals(v.Type, MolecularViewModelType.MolecularFilterResultViewModel));
 
                 if(child != null)
                 {
@@ -431,7 +431,7 @@ namespace VALVARIA.Molecular
 
             if (dlg.ShowDialog().Value)
             {
-                var child = Children.FirstOrDefault(v => string.Equals(v.Type, "MolecularFilterResultViewModel"));
+                var child = Children.FirstOrDefault(v => string.Equals(v.Type, MolecularViewModelType.MolecularFilterResultViewModel));
 
                 if (child != null)
                 {
@@ -443,7 +443,7 @@ namespace VALVARIA.Molecular
         private bool CanExecuteExportCommand(object args)
         {
 
-            var child = this.Children.FirstOrDefault(v => string.Equals(v.Type, "MolecularFilterResultViewModel"));
+            var child = this.Children.FirstOrDefault(v => string.Equals(v.Type, MolecularViewModelType.MolecularFilterResultViewModel));
 
             if (child != null)
             {

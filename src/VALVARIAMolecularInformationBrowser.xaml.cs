@@ -92,20 +92,20 @@ namespace VALVARIA.Molecular
         {
             var filtervm =
                 ViewModel.Children.FirstOrDefault(
-                    v => string.Equals(v.Type, "MolecularFilterViewModel"));
+                    v => string.Equals(v.Type, MolecularViewModelType.MolecularFilterViewModel));
             if (filtervm != null)
             {
                 Filter.ViewModel = filtervm;
             }
             var resultvm = ViewModel.Children.FirstOrDefault(
-                v => string.Equals(v.Type, "MolecularFilterResultViewModel"));
+                v => string.Equals(v.Type, MolecularViewModelType.MolecularFilterResultViewModel));
             if (resultvm != null)
             {
                 Result.ViewModel = resultvm;
             }
             var infovm =
                 ViewModel.Children.FirstOrDefault(
-                    v => string.Equals(v.Type, "VALVARIAMolecularInformationViewModel"));
+                    v => string.Equals(v.Type, MolecularViewModelType.VALVARIAMolecularInformationViewModel));
             if (infovm != null)
             {
                 Information.ViewModel = infovm;

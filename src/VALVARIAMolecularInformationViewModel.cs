@@ -146,7 +146,7 @@ namespace VALVARIA.Molecular
 
         public VALVARIAMolecularInformationViewModel()
         {
-            Type = "VALVARIAMolecularInformationViewModel";
+            Type = MolecularViewModelType.VALVARIAMolecularInformationViewModel;
             CompId = string.Empty;
         }
 

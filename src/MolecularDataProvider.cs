@@ -69,31 +69,31 @@ namespace VALVARIA.Molecular
             var records = new List<VALVARIADataRecord>();
             // startIndex and count are in rows. A negative row or one past the end stops the loop,
             // so fewer records than count may come back.
-            var cCount = Count();
+            var rowCount = Count();
             for (var index = 0; index < count; index++)
             {
                 var currentIndex = startIndex + index;
-                if (currentIndex >= cCount || currentIndex < 0)
+                if (currentIndex >= rowCount || currentIndex < 0)
                 {
                     break;
                 }
                 // Offset of the row's first molecule; row 2 starts at molecule 8.
-                int thecurindex = currentIndex * 4;
+                int firstMoleculeIndex = currentIndex * 4;
 
                 var record = new VALVARIADataRecord();
                 // The tag carries the molecule offset of the row's first cell, not the row number.
-                record.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.Record, CustomizedObject = thecurindex };
-                for (int index2 = thecurindex; index2 < thecurindex + 4; index2++)
+                record.Tag = new VALVARIADataTag() { DataType = VALVARIADataColumnType.Record, CustomizedObject = firstMoleculeIndex };
+                for (int moleculeIndex = firstMoleculeIndex; moleculeIndex < firstMoleculeIndex + 4; moleculeIndex++)
                 {
                     // The last row is padded with null cells so every row always has exactly four
                     // columns.
-                    if (RawData.Count <= index2)
+                    if (RawData.Count <= moleculeIndex)
                     {
                         record.DataColumns.Add(null);
                     }
                     else
                     {
-                        record.DataColumns.Add(RawData[index2]);
+                        record.DataColumns.Add(RawData[moleculeIndex]);
                     }
                 }
                 records.Add(record);

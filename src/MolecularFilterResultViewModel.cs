@@ -487,7 +487,7 @@ namespace VALVARIA.Molecular
                widthformula = this.ColumnWidthSetting[_formulaindex];
             }
 
-            BindingDataColumn allcompaniescolumn = new BindingDataColumn("[" + _formulaindex.ToString() + "]")
+            BindingDataColumn formulacolumn = new BindingDataColumn("[" + _formulaindex.ToString() + "]")
             {
                 Header = "Formula",
                 DefaultDataType = DataRow.StringType,
@@ -500,16 +500,16 @@ namespace VALVARIA.Molecular
                 IsReadOnly = true
             };
 
-            newcolumns.Add(allcompaniescolumn);
+            newcolumns.Add(formulacolumn);
 
             //structure
 
-            double widthstrucure = VALVARIAPreDefineValue.DataColumnWidth;
+            double widthstructure = VALVARIAPreDefineValue.DataColumnWidth;
 
             if (this.ColumnWidthSetting != null
                 && this.ColumnWidthSetting.ContainsKey(_structureindex))
             {
-                widthstrucure = this.ColumnWidthSetting[_structureindex];
+                widthstructure = this.ColumnWidthSetting[_structureindex];
             }
 
 
@@ -517,7 +517,7 @@ namespace VALVARIA.Molecular
             {
                 Header = "Structure",
                 DefaultDataType = DataRow.StringType,
-                Width =widthstrucure,
+                Width =widthstructure,
                 Tag = _structureindex,
                 BindingMode = BindingMode.TwoWay,
                 CanSorting = false,
@@ -531,20 +531,20 @@ namespace VALVARIA.Molecular
 
             //MolType
 
-            double widthMolType = VALVARIAPreDefineValue.DataColumnWidth;
+            double widthcomposition = VALVARIAPreDefineValue.DataColumnWidth;
 
             if (this.ColumnWidthSetting != null
                 && this.ColumnWidthSetting.ContainsKey(_compositionindex))
             {
-                widthMolType = this.ColumnWidthSetting[_compositionindex];
+                widthcomposition = this.ColumnWidthSetting[_compositionindex];
             }
 
 
-            BindingDataColumn structurecolumn1 = new BindingDataColumn("[" + _compositionindex.ToString() + "]")
+            BindingDataColumn compositioncolumn = new BindingDataColumn("[" + _compositionindex.ToString() + "]")
             {
                 Header = "Mass Composition",
                 DefaultDataType = DataRow.StringType,
-                Width = widthMolType,
+                Width = widthcomposition,
                 Tag = _compositionindex,
                 BindingMode = BindingMode.TwoWay,
                 CanSorting = true,
@@ -555,7 +555,7 @@ namespace VALVARIA.Molecular
             };
 
 
-            newcolumns.Add(structurecolumn1);
+            newcolumns.Add(compositioncolumn);
 
 
 
@@ -1085,27 +1085,27 @@ namespace VALVARIA.Molecular
                 xls.DeleteSheet(1);
             }
 
-            List<string> ls1 = new List<string>();
+            List<string> orderedNames = new List<string>();
             workSheetNames.Sort();
             foreach (string name in this.ClassTypes)
             {
-                foreach (string li in workSheetNames)
+                foreach (string sheetName in workSheetNames)
                 {
                     // Matching is by substring, because split sheets carry a numeric suffix. For
                     // example, "Paraffins [HC]2" matches "Paraffins [HC]".
-                    if (li.Contains(name))
+                    if (sheetName.Contains(name))
                     {
-                        ls1.Add(li);
+                        orderedNames.Add(sheetName);
                     }
                 }
             }
-            // Each name in ls1 is moved to position 1 in turn, so the last one moved ends up
-            // first. Reversing ls1 first keeps its order. For example, A,B is reversed to B,A;
-            // moving B and then A to the front gives A,B.
-            ls1.Reverse();
+            // Each name in orderedNames is moved to position 1 in turn, so the last one moved ends
+            // up first. Reversing orderedNames first keeps its order. For example, A,B is reversed
+            // to B,A; moving B and then A to the front gives A,B.
+            orderedNames.Reverse();
 
 
-            foreach (string name in ls1)
+            foreach (string name in orderedNames)
             {
                 for (int i = 1; i <= xls.SheetCount; i++)
                 {
@@ -1182,11 +1182,11 @@ namespace VALVARIA.Molecular
 
 
 
-            List<VALVARIAItemFilterCondition> filterConditons = arg as List<VALVARIAItemFilterCondition>;
+            List<VALVARIAItemFilterCondition> filterConditions = arg as List<VALVARIAItemFilterCondition>;
 
-            if (filterConditons != null)
+            if (filterConditions != null)
             {
-                this.Conditions = new ObservableCollection<VALVARIAItemFilterCondition>(filterConditons);
+                this.Conditions = new ObservableCollection<VALVARIAItemFilterCondition>(filterConditions);
             }
 
             this.BuildData();
@@ -1319,15 +1319,15 @@ namespace VALVARIA.Molecular
 
         private void ExportByWorkbookInWorkThread(object o)
         {
-            string SelectedFolder = o as string;
+            string selectedFolder = o as string;
 
-            if (string.IsNullOrEmpty(SelectedFolder))
+            if (string.IsNullOrEmpty(selectedFolder))
             {
                 VALVARIAProgressWindowHelp.CloseProgressWindow();
                 return;
             }
 
-            ExportByWorkbookInWorkThread(SelectedFolder);
+            ExportByWorkbookInWorkThread(selectedFolder);
         }
 
         /// <summary>

@@ -102,14 +102,14 @@ namespace VALVARIA.Molecular
                 // even when the same reference is assigned again.
                 if (!ReferenceEquals(_table, value))
                 {
-                    BindingDataTable ritable = _table as BindingDataTable;
-                    if (ritable != null)
+                    BindingDataTable bindingTable = _table as BindingDataTable;
+                    if (bindingTable != null)
                     {
-                        VALVARIADataCollection collection = ritable.ItemsSource as VALVARIADataCollection;
-                        ritable.ItemsSource = null;
+                        VALVARIADataCollection collection = bindingTable.ItemsSource as VALVARIADataCollection;
+                        bindingTable.ItemsSource = null;
                         if (collection != null)
                             collection.Clear();
-                        ritable.Reset();
+                        bindingTable.Reset();
                     }
                     _table = value;
                 }
@@ -392,10 +392,10 @@ namespace VALVARIA.Molecular
 
         public override void ClearData()
         {
-            BindingDataTable ritable = Table as BindingDataTable;
-            if (ritable != null)
+            BindingDataTable bindingTable = Table as BindingDataTable;
+            if (bindingTable != null)
             {
-                ritable.ItemsSource = null;
+                bindingTable.ItemsSource = null;
             }
             // ItemsSource is already null here, so the setter skips clearing the collection;
             // RawData is therefore cleared explicitly afterwards.

@@ -35,7 +35,7 @@ namespace VALVARIA.Molecular
         /// Definitions for the DataTable.
         /// In this case there are two columns Property and Value.
         /// </summary>
-        private int _porpindex = 0;
+        private int _propindex = 0;
 
         /// <summary>
         /// Definitions for the DataTable.
@@ -108,19 +108,19 @@ namespace VALVARIA.Molecular
                 if (!ReferenceEquals(_table, value))
                 {
                     // If the value does already exist, then we unsubscribe its events and clear the data.
-                    var value1 = _table as BindingDataTable;
-                    if (value1 != null)
+                    var oldTable = _table as BindingDataTable;
+                    if (oldTable != null)
                     {
                         // Store the data reference for later clearance.
-                        var rData = value1.ItemsSource as VALVARIADataCollection;
-                        value1.ItemsSource = null;
+                        var rData = oldTable.ItemsSource as VALVARIADataCollection;
+                        oldTable.ItemsSource = null;
                         // Remove all data tracking instances.
                         if (rData != null)
                         {
                             rData.Clear();
                         }
                         // Clear the DataTable with the reset method.
-                        value1.Reset();
+                        oldTable.Reset();
                     }
                     // That was not the case so we can store what we just got.
                     _table = value;
@@ -191,13 +191,13 @@ namespace VALVARIA.Molecular
             var dataColumns = new List<BindingDataColumn>();
             double width = VALVARIAPreDefineValue.DataColumnWidth;
             // Saved widths are keyed by column index, and the default width is the fallback.
-            if (ColumnWidthSetting != null && ColumnWidthSetting.ContainsKey(_porpindex))
+            if (ColumnWidthSetting != null && ColumnWidthSetting.ContainsKey(_propindex))
             {
-                width = ColumnWidthSetting[_porpindex];
+                width = ColumnWidthSetting[_propindex];
             }
-            // The binding path indexes the record's DataColumns. With _porpindex 0, the path is
+            // The binding path indexes the record's DataColumns. With _propindex 0, the path is
             // "[0]", the property name added first in BuildBindingData.
-            var col = new BindingDataColumn("[" + _porpindex.ToString() + "]")
+            var propertyColumn = new BindingDataColumn("[" + _propindex.ToString() + "]")
                           {
                              Header = VALVARIABasicScreensResource.TextPropertyColumn,
                              DefaultDataType = DataRow.StringType,
@@ -209,7 +209,7 @@ namespace VALVARIA.Molecular
                              CanChangeVisibility = false,
                           };
 
-            dataColumns.Add(col);
+            dataColumns.Add(propertyColumn);
 
             width = VALVARIAPreDefineValue.DataColumnWidth;
              if (ColumnWidthSetting != null && ColumnWidthSetting.ContainsKey(_valueindex))
@@ -217,7 +217,7 @@ namespace VALVARIA.Molecular
                  width = ColumnWidthSetting[_valueindex];
              }
              // With _valueindex 1, the path is "[1]", the value added second to each record.
-             var col1 = new BindingDataColumn("[" + _valueindex.ToString() + "]")
+             var valueColumn = new BindingDataColumn("[" + _valueindex.ToString() + "]")
              {
                  Header = VALVARIABasicScreensResource.ColumnHeaderValue,
                  DefaultDataType =DataRow.DoubleType,
@@ -229,7 +229,7 @@ namespace VALVARIA.Molecular
                  IsReadOnly = true
              };
 
-             dataColumns.Add(col1);
+             dataColumns.Add(valueColumn);
             return dataColumns;
         }
 
@@ -239,7 +239,7 @@ namespace VALVARIA.Molecular
         public virtual DataTable BuildBindingData()
         {
             // Create a new BindingDataTable and define its resulting columns based on CreateBindingFields.
-            var DataTable = new BindingDataTable(CreateBindingFields());
+            var dataTable = new BindingDataTable(CreateBindingFields());
             // populate data.
             RawData.Clear();
 
@@ -273,27 +273,27 @@ namespace VALVARIA.Molecular
             }
             // This is assigned only after all records are added, because the loop below formats
             // the rows it produces.
-            DataTable.ItemsSource = RawData.DataRecords;
+            dataTable.ItemsSource = RawData.DataRecords;
 
-            foreach (var row in DataTable.Rows)
+            foreach (var row in dataTable.Rows)
             {
                 // CetaneNumber always gets a fixed two-decimal mask. Every other row takes the
                 // controller's mask for its property name.
-                if (string.Equals(row[0].ValueAsString, "CetaneNumber"))
+                if (string.Equals(row[_propindex].ValueAsString, "CetaneNumber"))
                 {
-                    row[1].Mask = "f2";
+                    row[_valueindex].Mask = "f2";
                 }
                 else
                 {
-                    var name = row[0].ValueAsString;
-                    row[1].Mask = PropDispController.GetMask(name);
+                    var name = row[_propindex].ValueAsString;
+                    row[_valueindex].Mask = PropDispController.GetMask(name);
                 }
                 // The tooltip repeats the value cell's text.
-                row[1].Tooltip = row[1].ValueAsString;
+                row[_valueindex].Tooltip = row[_valueindex].ValueAsString;
             }
 
             // Return the constructed DataTable
-            return DataTable;
+            return dataTable;
         }
 
         #endregion

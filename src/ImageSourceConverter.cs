@@ -29,10 +29,10 @@ namespace VALVARIA.Molecular
             
             // The column's Tag must hold the record's index as an int; any other column gives no
             // image.
-            int? collIndex = (dc.Column.Tag as int?);
+            int? collIndex = dc.Column.Tag as int?;
             if (!collIndex.HasValue) return null;
 
-            MolecularData yieldData = (record[collIndex.Value]) as MolecularData;
+            MolecularData yieldData = record[collIndex.Value] as MolecularData;
 
             if (yieldData == null) return null;
 

@@ -215,7 +215,7 @@ namespace VALVARIA.Molecular
                 {
                     if (con.FieldName.Equals("Base Type"))
                     {
-                        basetype = (con.Operand as string);
+                        basetype = con.Operand as string;
                     }
                 }
             }
@@ -379,18 +379,18 @@ namespace VALVARIA.Molecular
                 {
                     if (con.Operator == DataColumnFilterOperator.GreaterEqual)
                     {
-                        double? ibp1 = con.Operand as double?;
-                        if (ibp1 != null && (ibp1.HasValue == true && ibp1.Value > -12345))
+                        double? minValue = con.Operand as double?;
+                        if (minValue != null && (minValue.HasValue == true && minValue.Value > -12345))
                         {
-                            compositionMin = ibp1.Value;
+                            compositionMin = minValue.Value;
                         }
                     }
                     else if (con.Operator == DataColumnFilterOperator.LessEqual)
                     {
-                        double? fbp1 = con.Operand as double?;
-                        if (fbp1 != null && (fbp1.HasValue == true && fbp1.Value < 12345))
+                        double? maxValue = con.Operand as double?;
+                        if (maxValue != null && (maxValue.HasValue == true && maxValue.Value < 12345))
                         {
-                            compositionMax = fbp1.Value;
+                            compositionMax = maxValue.Value;
                         }
                     }
                 }
@@ -798,16 +798,11 @@ namespace VALVARIA.Molecular
             // position 1 until SortWorkSheetByName deletes it.
             XlsFile xls = new XlsFile(1, true);
 
-            string amsPath = Assembly.GetAssembly(typeof(ImageSourceConverter)).Location;
-
-            List<MolecularFilterResultViewModel.VALVARIAMolecularThreadParameter> parameterlist = new List<MolecularFilterResultViewModel.VALVARIAMolecularThreadParameter>();
-
-            ParallelOptions parr = new ParallelOptions();
-            parr.MaxDegreeOfParallelism = Environment.ProcessorCount;
+            List<VALVARIAMolecularThreadParameter> parameterlist = new List<VALVARIAMolecularThreadParameter>();
 
             foreach (var item in mcClassesForWorkSheet)
             {
-                MolecularFilterResultViewModel.VALVARIAMolecularThreadParameter parameter = new MolecularFilterResultViewModel.VALVARIAMolecularThreadParameter();
+                VALVARIAMolecularThreadParameter parameter = new VALVARIAMolecularThreadParameter();
 
                 parameter.McClass = item;
                 parameterlist.Add(parameter);
@@ -862,7 +857,7 @@ namespace VALVARIA.Molecular
             string tbHeader = "TB (" + temperatureUnit + ")";
 
             KeyValuePair<string, List<MolecularDataEx>> kv;
-            MolecularFilterResultViewModel.VALVARIAMolecularThreadParameter parameter = obj as MolecularFilterResultViewModel.VALVARIAMolecularThreadParameter;
+            VALVARIAMolecularThreadParameter parameter = obj as VALVARIAMolecularThreadParameter;
             kv = parameter.McClass;
 
             // Thumbnails are read from an Image folder next to the assembly that holds
@@ -883,9 +878,7 @@ namespace VALVARIA.Molecular
 
             }
 
-            List<MolecularDataEx> sources = new List<MolecularDataEx>();
-
-            sources = kv.Value;
+            List<MolecularDataEx> sources = kv.Value;
 
             //create format
             TFlxFormat defaultformat = xls.GetDefaultFormat;

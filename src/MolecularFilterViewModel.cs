@@ -312,13 +312,12 @@ namespace VALVARIA.Molecular
 
                     var value = (item.DataColumns[_minvalueindex] as double?).Value;
 
-                    DataColumnFilterOperator op = DataColumnFilterOperator.GreaterEqual;
                     filters.Add(new VALVARIAItemFilterCondition
                     {
                         FieldName = dt.CustomizedObject.ToString(),
                         DataType = typeof(double),
                         Operand = value,
-                        Operator = op,
+                        Operator = DataColumnFilterOperator.GreaterEqual,
 
                     });
 
@@ -333,13 +332,12 @@ namespace VALVARIA.Molecular
 
                     var value = (item.DataColumns[_maxvalueindex] as double?).Value;
 
-                    DataColumnFilterOperator op = DataColumnFilterOperator.LessEqual;
                     filters.Add(new VALVARIAItemFilterCondition
                     {
                         FieldName = dt.CustomizedObject.ToString(),
                         DataType = typeof(double),
                         Operand = value,
-                        Operator = op,
+                        Operator = DataColumnFilterOperator.LessEqual,
 
                     });
                 }
@@ -359,7 +357,7 @@ namespace VALVARIA.Molecular
             {
                 // This relies on the unit being the last column (_unitindex is 3 of 0..3). One
                 // entry is returned per row, in row order.
-                units.Add((item.DataColumns).Last().ToString());
+                units.Add(item.DataColumns.Last().ToString());
 
             }
             return units;

@@ -18,16 +18,15 @@ namespace VALVARIA.Molecular
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            DirectoryInfo directoryInfo = Directory.GetParent(Assembly.GetAssembly(typeof(VALVARIA.Molecular.ImageSourceConverter)).Location);
             if (value == null) return null;
             IDataCell dc = value as IDataCell;
             if (dc == null) return null;
             VALVARIADataRecord record = (dc.Row as BindingDataRow).DataItem as VALVARIADataRecord;
 
-            int? collIndex = (dc.Column.Tag as int?);
+            int? collIndex = dc.Column.Tag as int?;
             if (!collIndex.HasValue) return null;
 
-            MolecularData yieldData = (record[collIndex.Value]) as MolecularData;
+            MolecularData yieldData = record[collIndex.Value] as MolecularData;
 
             if (yieldData == null) return null;
 

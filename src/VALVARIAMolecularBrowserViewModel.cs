@@ -49,12 +49,12 @@ namespace VALVARIA.Molecular
         /// <summary>
         /// EventAggregator
         /// </summary>
-        Microsoft.Practices.Composite.Events.IEventAggregator _eventAggregator;
+        IEventAggregator _eventAggregator;
         /// <summary>
         /// EventAggregator property
         /// </summary>
         [Dependency]
-        public Microsoft.Practices.Composite.Events.IEventAggregator EventAggregator
+        public IEventAggregator EventAggregator
         {
             get
             {
@@ -81,11 +81,11 @@ namespace VALVARIA.Molecular
             }
         }
 
-        private void UnregisterEvents(Microsoft.Practices.Composite.Events.IEventAggregator aggregator)
+        private void UnregisterEvents(IEventAggregator aggregator)
         {
         }
 
-        private void RegisterEvents(Microsoft.Practices.Composite.Events.IEventAggregator aggregator)
+        private void RegisterEvents(IEventAggregator aggregator)
         {
 
         }

@@ -231,7 +231,7 @@ namespace VALVARIA.Molecular
         public override void BuildData()
         {
 
-            MolecularDataProvider rd = new MolecularDataProvider();
+            MolecularDataProvider provider = new MolecularDataProvider();
 
             IValvariaAssay clickAssay = this.Parent.GetDataObject() as IValvariaAssay;
 
@@ -292,9 +292,9 @@ namespace VALVARIA.Molecular
 
             // The "changeimage" and "changemolecularinfo" commands look up compid by position in
             // _sources.
-            rd.SetComposition(_sources);
+            provider.SetComposition(_sources);
 
-            this.RawData.SetProvider(rd);
+            this.RawData.SetProvider(provider);
 
             // The table is built only once. Later rebuilds only swap the provider of the same
             // RawData collection, which stays the table's ItemsSource.
@@ -1007,10 +1007,10 @@ namespace VALVARIA.Molecular
             foreach (var mc in mcClasses)
             {
                 double count = mc.Value.Count;
-                int count0 = 1000;
-                if (count > count0)
+                int sheetSize = 1000;
+                if (count > sheetSize)
                 {
-                    count /= count0;
+                    count /= sheetSize;
                     Math.Ceiling(count);
                 }
                 else
@@ -1025,7 +1025,7 @@ namespace VALVARIA.Molecular
                 {
                     // A full chunk is stored only once the next molecule arrives. The last,
                     // possibly partial, chunk is added after the loop.
-                    if (mols.Count == count0)
+                    if (mols.Count == sheetSize)
                     {
                         className = mc.Key + index;
                         index++;
